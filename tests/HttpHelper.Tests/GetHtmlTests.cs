@@ -1,0 +1,76 @@
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Xunit;
+
+/// <summary>J4: fetch a page with gzip and charset detection (the four GetHtml overloads).</summary>
+public class GetHtmlTests : FreshSession
+{
+    static Peer Serving(string contentType, string page, string encoding)
+    {
+        return new Peer(c =>
+        {
+            c.Response.ContentType = contentType;
+            Peer.Send(c, Encoding.GetEncoding(encoding).GetBytes(page));
+        });
+    }
+
+    [Fact]
+    public void GetHtml_unpacks_gzip_and_sends_the_cookie_string_as_given()
+    {
+        using (Peer peer = new Peer(c =>
+        {
+            MemoryStream packed = new MemoryStream();
+            using (GZipStream gzip = new GZipStream(packed, CompressionMode.Compress))
+            {
+                byte[] page = Encoding.UTF8.GetBytes(Peer.Echo(c));
+                gzip.Write(page, 0, page.Length);
+            }
+            c.Response.AppendHeader("Content-Encoding", "gzip");
+            Peer.Send(c, packed.ToArray());
+        }))
+        {
+            Assert.Equal("GET|x=1;y||0", HttpHelper.GetHtml(peer.Url, "x=1;y"));
+        }
+    }
+
+    [Theory]
+    [InlineData("text/html; charset=utf-8", "<meta charset=\"gbk\">中文", "gbk")]
+    [InlineData("text/html", "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=iso-8859-1\">中文", "gbk")]
+    [InlineData("text/html; charset=gbk", "<p>中文</p>", "gbk")]
+    public void The_meta_charset_wins_over_the_HTTP_charset(string contentType, string page, string encoding)
+    {
+        using (Peer peer = Serving(contentType, page, encoding))
+        {
+            Assert.Equal(page, HttpHelper.GetHtml(peer.Url, ""));
+        }
+    }
+
+    [Fact]
+    public void An_unknown_charset_gives_an_empty_string_and_GetHtml_url_gives_the_message()
+    {
+        using (Peer peer = Serving("text/html", "<meta charset=\"no-such-set\">", "utf-8"))
+        {
+            Assert.Equal("", HttpHelper.GetHtml(peer.Url, ""));
+            Assert.NotEqual("", HttpHelper.GetHtml(peer.Url));
+        }
+    }
+
+    [Fact]
+    public void GetHtml_with_endUrl_reports_the_address_reached_and_the_requested_one_on_error()
+    {
+        using (Peer peer = new Peer(c =>
+        {
+            if (c.Request.Url.AbsolutePath == "/b") { Peer.Send(c, Peer.Echo(c)); return; }
+            c.Response.Redirect(c.Request.Url.GetLeftPart(System.UriPartial.Authority) + "/b");
+        }))
+        {
+            string endUrl;
+            Assert.Equal("GET|s=1||0", HttpHelper.GetHtml(peer.Url + "a", "s=1", out endUrl));
+            Assert.Equal(peer.Url + "b", endUrl);
+            string closed = Peer.ClosedUrl();
+            Assert.NotEqual("", HttpHelper.GetHtml(closed, null, out endUrl));
+            Assert.Equal(closed, endUrl);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Threading;
+using Xunit;
+
+/// <summary>J5: start a batch of request threads (HttpPosts).</summary>
+public class ThreadTests : FreshSession
+{
+    [Fact]
+    public void HttpPosts_starts_each_thread_in_the_background_and_empties_the_list()
+    {
+        using (Peer peer = new Peer())
+        {
+            Thread get = new Thread(() => HttpHelper.HttpGet(peer.Url));
+            Thread post = new Thread(() => HttpHelper.HttpPost(peer.Url, "x=1"));
+            List<Thread> threads = new List<Thread> { get, post };
+            HttpHelper.HttpPosts(ref threads);
+            Assert.Empty(threads);
+            Assert.True(get.IsBackground && post.IsBackground);
+            Assert.True(get.Join(10000) && post.Join(10000));
+            Assert.Equal(2, peer.Requests);
+        }
+    }
+
+    [Fact]
+    public void A_thread_already_started_stops_the_batch_before_the_list_is_cleared()
+    {
+        Thread done = new Thread(() => { });
+        done.Start();
+        done.Join();
+        List<Thread> threads = new List<Thread> { done };
+        Assert.Throws<ThreadStateException>(() => HttpHelper.HttpPosts(ref threads));
+        Assert.Single(threads);
+    }
+}
