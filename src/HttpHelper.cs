@@ -599,8 +599,8 @@ internal class HttpHelper
     }
 
     /// <summary>
-    /// Same fetch and charset detection as GetHtml(url, cookie). In addition, each cookie in
-    /// response.Cookies is appended to the caller's string as "name=value; ".
+    /// Same fetch and charset detection as GetHtml(url, cookie). In addition, each cookie that the
+    /// reply sets is appended to the caller's string as "name=value; ".
     /// </summary>
     public static string GetHtml(string url, ref string cookie)
     {
@@ -659,7 +659,11 @@ internal class HttpHelper
             }
             string result = System.Text.Encoding.GetEncoding(contentType).GetString(ms.ToArray());
 
-            foreach (Cookie cookieStr in response.Cookies)
+            // response.Cookies stays empty without a CookieContainer on the request, so the
+            // reply's Set-Cookie header is read into a fresh container instead.
+            CookieContainer replyCookies = new CookieContainer();
+            replyCookies.SetCookies(response.ResponseUri, response.Headers["Set-Cookie"] ?? "");
+            foreach (Cookie cookieStr in replyCookies.GetCookies(response.ResponseUri))
             {
                 cookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
             }

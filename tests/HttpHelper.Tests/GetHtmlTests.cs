@@ -73,4 +73,26 @@ public class GetHtmlTests : FreshSession
             Assert.Equal(closed, endUrl);
         }
     }
+
+    [Fact]
+    public void GetHtml_by_ref_appends_the_reply_cookies_to_the_callers_string()
+    {
+        using (Peer peer = new Peer(c =>
+        {
+            if (c.Request.Url.AbsolutePath == "/")
+            {
+                c.Response.AppendHeader("Set-Cookie", "h=5; path=/");
+                c.Response.AppendHeader("Set-Cookie", "h2=6; expires=Wed, 01 Jan 2031 00:00:00 GMT; path=/");
+            }
+            Peer.Send(c, Peer.Echo(c));
+        }))
+        {
+            string cookie = "h0=1";
+            Assert.Equal("GET|h0=1||0", HttpHelper.GetHtml(peer.Url, ref cookie));
+            Assert.Equal("h0=1h=5; h2=6; ", cookie);
+            // A reply that sets no cookie still gives its page and leaves the string alone.
+            Assert.StartsWith("GET|h0=1h=5; h2=6;", HttpHelper.GetHtml(peer.Url + "none", ref cookie));
+            Assert.Equal("h0=1h=5; h2=6; ", cookie);
+        }
+    }
 }
