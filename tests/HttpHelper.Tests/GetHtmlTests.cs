@@ -52,7 +52,8 @@ public class GetHtmlTests : FreshSession
         using (Peer peer = Serving("text/html", "<meta charset=\"no-such-set\">", "utf-8"))
         {
             Assert.Equal("", HttpHelper.GetHtml(peer.Url, ""));
-            Assert.NotEqual("", HttpHelper.GetHtml(peer.Url));
+            string message = Assert.ThrowsAny<System.ArgumentException>(() => Encoding.GetEncoding("no-such-set")).Message;
+            Assert.Equal(message, HttpHelper.GetHtml(peer.Url));
         }
     }
 
