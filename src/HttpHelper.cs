@@ -357,12 +357,16 @@ internal class HttpHelper
     }
 
     /// <summary>
-    /// The cookie result goes into the by-value parameter and is dropped. A failed download hands
-    /// null to Image.FromStream, and nothing in this method catches what it raises.
+    /// The cookie result goes into the by-value parameter and is dropped. A failed download gives
+    /// null.
     /// </summary>
     public static Image HttpPicture(string url, string cookie)
     {
         Stream sss = RalriTecPicture(url, cookie, ref cookie, url);
+        if (sss == null)
+        {
+            return null;
+        }
 
         Image img = Image.FromStream(sss);
 
@@ -371,11 +375,15 @@ internal class HttpHelper
 
     /// <summary>
     /// After the call, the caller's variable holds the value of the getqqsession response header,
-    /// or null when that header is absent, as set by RalriTecPicture.
+    /// or null when that header is absent, as set by RalriTecPicture. A failed download gives null.
     /// </summary>
     public static Image HttpPicture(string url, ref string cookie)
     {
         Stream sss = RalriTecPicture(url, cookie, ref cookie, url);
+        if (sss == null)
+        {
+            return null;
+        }
 
         Image img = Image.FromStream(sss);
         return img;

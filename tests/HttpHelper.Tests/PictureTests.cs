@@ -47,5 +47,8 @@ public class PictureTests : FreshSession
     public void HttpPicture_gives_null_for_a_failed_download()
     {
         Assert.Null(HttpHelper.HttpPicture(Peer.ClosedUrl()));
+        Assert.Null(HttpHelper.HttpPicture(Peer.ClosedUrl(), "a=1"));
+        string cookie = "a=1";
+        Assert.Null(HttpHelper.HttpPicture(Peer.ClosedUrl(), ref cookie));
     }
 }
