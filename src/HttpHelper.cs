@@ -115,7 +115,7 @@ internal class HttpHelper
             {
                 if (HttpWResp.Headers["Location"] != null)
                 {
-                    RightPage = HttpGet(HttpWResp.Headers["Location"].ToString(), ref ralriTecCookie);
+                    RightPage = HttpGet(new Uri(HttpWResp.ResponseUri, HttpWResp.Headers["Location"]).ToString(), ref ralriTecCookie);
                 }
             }
             return RightPage;
@@ -508,7 +508,7 @@ internal class HttpHelper
             // again, using and updating the caller's cookie string.
             if (RalriTecBool == false && HttpWResp.Headers["Location"] != null)
             {
-                RightPage = HttpGet(HttpWResp.Headers["Location"].ToString(), ref ralriTecCookie);
+                RightPage = HttpGet(new Uri(HttpWResp.ResponseUri, HttpWResp.Headers["Location"]).ToString(), ref ralriTecCookie);
             }
             return RightPage;
         }

@@ -49,12 +49,14 @@ public class GetTests : FreshSession
         {
             if (c.Request.Url.AbsolutePath == "/to") { Peer.Send(c, "arrived"); return; }
             c.Response.StatusCode = 302;
-            c.Response.AppendHeader("Location", c.Request.Url.GetLeftPart(UriPartial.Authority) + "/to");
+            c.Response.AppendHeader("Location", c.Request.Url.AbsolutePath == "/from" ? c.Request.Url.GetLeftPart(UriPartial.Authority) + "/to" : "/to");
         }))
         {
             HttpHelper.RalriTecHttpBool = false;
             Assert.Equal("arrived", HttpHelper.HttpGet(peer.Url + "from"));
             Assert.Equal(2, peer.Requests);
+            // A relative Location is taken against the address that answered.
+            Assert.Equal("arrived", HttpHelper.HttpGet(peer.Url + "relative"));
         }
     }
 

@@ -26,6 +26,21 @@ public class PostTests : FreshSession
     }
 
     [Fact]
+    public void Without_auto_redirect_a_relative_Location_is_fetched_with_GET()
+    {
+        using (Peer peer = new Peer(c =>
+        {
+            if (c.Request.Url.AbsolutePath == "/to") { Peer.Send(c, Peer.Echo(c)); return; }
+            c.Response.StatusCode = 302;
+            c.Response.AppendHeader("Location", "/to");
+        }))
+        {
+            HttpHelper.RalriTecHttpBool = false;
+            Assert.Equal("GET|||0", HttpHelper.HttpPost(peer.Url + "from", "x=1"));
+        }
+    }
+
+    [Fact]
     public void A_server_error_returns_the_exception_message()
     {
         using (Peer peer = new Peer(c => c.Response.StatusCode = 403))
