@@ -592,8 +592,7 @@ internal class HttpHelper
             // An unknown charset name makes GetEncoding throw, which sends control to the catch.
             string result = System.Text.Encoding.GetEncoding(contentType).GetString(ms.ToArray());
 
-            // Closing the stream, aborting the request and closing the response happen only on
-            // this success path.
+            // On a failure, such as an unknown charset, the catch closes the response instead.
             reader.Close();
             request.Abort();
             response.Close();
@@ -602,6 +601,10 @@ internal class HttpHelper
         }
         catch (System.Exception)
         {
+            if (response != null)
+            {
+                response.Close();
+            }
             return string.Empty;
         }
     }
@@ -684,6 +687,10 @@ internal class HttpHelper
         }
         catch (System.Exception)
         {
+            if (response != null)
+            {
+                response.Close();
+            }
             return string.Empty;
         }
     }
@@ -761,6 +768,10 @@ internal class HttpHelper
         }
         catch (System.Exception ex)
         {
+            if (response != null)
+            {
+                response.Close();
+            }
             return ex.Message;
         }
     }
@@ -844,6 +855,10 @@ internal class HttpHelper
             // If the failure came after a response arrived, that response's address is reported;
             // otherwise the requested url is.
             endUrl = response != null ? response.ResponseUri.ToString() : url;
+            if (response != null)
+            {
+                response.Close();
+            }
             return ex.Message;
         }
     }
