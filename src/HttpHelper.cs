@@ -391,12 +391,11 @@ internal class HttpHelper
 
     /// <summary>
     /// Issues a GET and returns the open response stream, which the caller then owns, or null on
-    /// any failure. The ref parameter shadows the static field of the same name, so the assignments
-    /// below reach the caller's variable, not the shared session string. As a side effect, the
-    /// static KnsPicCooke is replaced by the response's raw Set-Cookie header. No timeout is set,
-    /// so the HttpWebRequest default applies.
+    /// any failure. The assignments to ralriTecCookie reach the caller's variable, not the shared
+    /// session string RalriTecCookie. As a side effect, the static KnsPicCooke is replaced by the
+    /// response's raw Set-Cookie header. No timeout is set, so the HttpWebRequest default applies.
     /// </summary>
-    public static Stream RalriTecPicture(String RalriTecUrl, string Cookies, ref string RalriTecCookie, string Referer)
+    public static Stream RalriTecPicture(String RalriTecUrl, string Cookies, ref string ralriTecCookie, string Referer)
     {
         try
         {
@@ -428,12 +427,12 @@ internal class HttpHelper
 
             // The loop rebuilds name=value pairs, but the next step overwrites the variable with
             // the getqqsession header value.
-            RalriTecCookie = "";
+            ralriTecCookie = "";
             foreach (Cookie cookieStr in HttpWResp.Cookies)
             {
-                RalriTecCookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
+                ralriTecCookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
             }
-            RalriTecCookie = HttpWResp.Headers["getqqsession"];
+            ralriTecCookie = HttpWResp.Headers["getqqsession"];
             return resData;
         }
         catch (System.Exception e)
