@@ -10,13 +10,15 @@ public class ThreadTests : FreshSession
     {
         using (Peer peer = new Peer())
         {
-            Thread get = new Thread(() => HttpHelper.HttpGet(peer.Url));
-            Thread post = new Thread(() => HttpHelper.HttpPost(peer.Url, "x=1"));
+            // Under Mono, IsBackground throws once a thread has ended, so each thread reads it itself.
+            bool getInBackground = false, postInBackground = false;
+            Thread get = new Thread(() => { getInBackground = Thread.CurrentThread.IsBackground; HttpHelper.HttpGet(peer.Url); });
+            Thread post = new Thread(() => { postInBackground = Thread.CurrentThread.IsBackground; HttpHelper.HttpPost(peer.Url, "x=1"); });
             List<Thread> threads = new List<Thread> { get, post };
             HttpHelper.HttpPosts(ref threads);
             Assert.Empty(threads);
-            Assert.True(get.IsBackground && post.IsBackground);
             Assert.True(get.Join(10000) && post.Join(10000));
+            Assert.True(getInBackground && postInBackground);
             Assert.Equal(2, peer.Requests);
         }
     }
