@@ -3,7 +3,7 @@ using System.IO.Compression;
 using System.Text;
 using Xunit;
 
-/// <summary>J4: fetch a page with gzip and charset detection (the four GetHtml overloads).</summary>
+/// <summary>Fetch a page with gzip and charset detection (the four GetHtml overloads).</summary>
 public class GetHtmlTests : FreshSession
 {
     static Peer Serving(string contentType, string page, string encoding)

@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>J1: GET a page as text (HttpGet, HttpGetHasEncoding, RalriTecGet).</summary>
+/// <summary>GET a page as text (HttpGet, HttpGetHasEncoding, RalriTecGet).</summary>
 public class GetTests : FreshSession
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using Xunit;
 
-/// <summary>J3: download an image (HttpPicture, RalriTecPicture).</summary>
+/// <summary>Download an image (HttpPicture, RalriTecPicture).</summary>
 public class PictureTests : FreshSession
 {
     static void SendPng(System.Net.HttpListenerContext c)

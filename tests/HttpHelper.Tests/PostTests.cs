@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J2: POST form data (HttpPost, HttpPostHasEncoding, RalriTecPost).</summary>
+/// <summary>POST form data (HttpPost, HttpPostHasEncoding, RalriTecPost).</summary>
 public class PostTests : FreshSession
 {
     [Fact]

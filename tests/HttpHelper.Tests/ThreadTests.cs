@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Xunit;
 
-/// <summary>J5: start a batch of request threads (HttpPosts).</summary>
+/// <summary>Start a batch of request threads (HttpPosts).</summary>
 public class ThreadTests : FreshSession
 {
     [Fact]
