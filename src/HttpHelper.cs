@@ -348,10 +348,10 @@ internal class HttpHelper
     public static Image HttpPicture(string url)
     {
         string temp = "";
-        Stream sss = RalriTecPicture(url, RalriTecCookie, ref temp, url);
-        if (sss != null)
+        Stream pictureStream = RalriTecPicture(url, RalriTecCookie, ref temp, url);
+        if (pictureStream != null)
         {
-            return System.Drawing.Image.FromStream(sss);
+            return System.Drawing.Image.FromStream(pictureStream);
         }
         return null;
     }
@@ -362,13 +362,13 @@ internal class HttpHelper
     /// </summary>
     public static Image HttpPicture(string url, string cookie)
     {
-        Stream sss = RalriTecPicture(url, cookie, ref cookie, url);
-        if (sss == null)
+        Stream pictureStream = RalriTecPicture(url, cookie, ref cookie, url);
+        if (pictureStream == null)
         {
             return null;
         }
 
-        Image img = Image.FromStream(sss);
+        Image img = Image.FromStream(pictureStream);
 
         return img;
     }
@@ -379,13 +379,13 @@ internal class HttpHelper
     /// </summary>
     public static Image HttpPicture(string url, ref string cookie)
     {
-        Stream sss = RalriTecPicture(url, cookie, ref cookie, url);
-        if (sss == null)
+        Stream pictureStream = RalriTecPicture(url, cookie, ref cookie, url);
+        if (pictureStream == null)
         {
             return null;
         }
 
-        Image img = Image.FromStream(sss);
+        Image img = Image.FromStream(pictureStream);
         return img;
     }
 
@@ -889,9 +889,9 @@ internal class HttpHelper
     /// <summary>
     /// Runs the delegate on a new background thread, so it never holds the process open at exit.
     /// </summary>
-    private static void StartThread(ThreadStart invoat)
+    private static void StartThread(ThreadStart start)
     {
-        new Thread(invoat) { IsBackground = true }.Start();
+        new Thread(start) { IsBackground = true }.Start();
     }
 
     #endregion
