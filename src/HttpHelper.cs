@@ -139,8 +139,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
-        return r;
+        return RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
 
     /// <summary>
@@ -155,8 +154,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, timeOut, RalriTecHttpBool, new string[] { "utf-8" });
-        return r;
+        return RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, timeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
 
     /// <summary>
@@ -169,8 +167,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string r = RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
-        return r;
+        return RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
     /// <summary>
     /// The caller's variable keeps the ";" and KnsPicCooke suffix added before sending. Starting
@@ -184,8 +181,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
-        return r;
+        return RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
 
     /// <summary>
@@ -200,8 +196,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecPost(url, data, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
     /// <summary>
     /// Caller's cookie string taken by value, with a named reply encoding; the caller's variable
@@ -213,8 +208,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string r = RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
     /// <summary>
     /// Combines the ref cookie behaviour of HttpPost(url, data, ref cookie) with a named reply
@@ -227,8 +221,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecPost(url, data, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
 
     /// <summary>
@@ -262,11 +255,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string encoding = "utf-8";
-
-
-        string r = RalriTecGet(url, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
     /// <summary>
     /// GET with the caller's cookie string. As it is taken by value, only the shared RalriTecCookie
@@ -278,10 +267,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string encoding = "utf-8";
-
-        string r = RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
     /// <summary>
     /// The caller's variable first gets the picture cookie appended. After a successful call it
@@ -294,10 +280,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string encoding = "utf-8";
-
-        string r = RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { "utf-8" });
     }
 
     /// <summary>
@@ -309,8 +292,7 @@ internal class HttpHelper
         {
             cookie = cookie + ";" + KnsPicCooke;
         }
-        string r = RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
     /// <summary>
     /// GET with the shared cookie, decoded with the named encoding.
@@ -323,8 +305,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecGet(url, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref RalriTecCookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
     /// <summary>
     /// GET with a by-value cookie string, decoded with the named encoding.
@@ -336,8 +317,7 @@ internal class HttpHelper
             cookie = cookie + ";" + KnsPicCooke;
         }
 
-        string r = RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
-        return r;
+        return RalriTecGet(url, cookie, ref cookie, "", url, RalriTecHttpTimeOut, RalriTecHttpBool, new string[] { encoding });
     }
 
     /// <summary>
