@@ -64,8 +64,7 @@ internal class HttpHelper
             System.Net.HttpWebRequest Http = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(RalriTecUrl);
             if (Proxy != "")
             {
-                System.Net.WebProxy MyProxy = new System.Net.WebProxy(Proxy, true);
-                Http.Proxy = MyProxy;
+                Http.Proxy = new System.Net.WebProxy(Proxy, true);
             }
             Uri u = new Uri(Referer);
             // For example, "a=1; b=2" splits into "a=1" and " b=2", and each piece is set as a
@@ -348,9 +347,7 @@ internal class HttpHelper
             return null;
         }
 
-        Image img = Image.FromStream(pictureStream);
-
-        return img;
+        return Image.FromStream(pictureStream);
     }
 
     /// <summary>
@@ -365,8 +362,7 @@ internal class HttpHelper
             return null;
         }
 
-        Image img = Image.FromStream(pictureStream);
-        return img;
+        return Image.FromStream(pictureStream);
     }
 
     /// <summary>
@@ -415,9 +411,8 @@ internal class HttpHelper
             ralriTecCookie = HttpWResp.Headers["getqqsession"];
             return resData;
         }
-        catch (System.Exception e)
+        catch (System.Exception)
         {
-            string s = e.Message;
             return null;
         }
     }
@@ -438,8 +433,7 @@ internal class HttpHelper
             System.Net.HttpWebRequest Http = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(RalriTecUrl);
             if (Proxy != "")
             {
-                System.Net.WebProxy MyProxy = new System.Net.WebProxy(Proxy, true);
-                Http.Proxy = MyProxy;
+                Http.Proxy = new System.Net.WebProxy(Proxy, true);
             }
             Uri u = new Uri(Referer);
             string[] cookiesArr = Regex.Split(Cookies, ";");
