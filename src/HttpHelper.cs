@@ -225,18 +225,15 @@ internal class HttpHelper
 
     /// <summary>
     /// Starts every thread in the list as a background thread, so none keeps the process alive at
-    /// exit, and then empties the caller's list while the threads keep running. ts and tlist are
-    /// the same list object. A thread that was already started makes Start throw, which ends the
-    /// loop before the list is cleared.
+    /// exit, and then empties the caller's list while the threads keep running. A thread that was
+    /// already started makes Start throw, which ends the loop before the list is cleared.
     /// </summary>
     public static void HttpPosts(ref List<Thread> tlist)
     {
-        List<Thread> ts = tlist;
-        for(int i =0; i < ts.Count; i++)
+        for(int i =0; i < tlist.Count; i++)
         {
-            int n = i;
-            ts[n].IsBackground = true;
-            ts[n].Start();
+            tlist[i].IsBackground = true;
+            tlist[i].Start();
         }
         tlist.Clear();
     }
