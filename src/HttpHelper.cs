@@ -101,9 +101,9 @@ internal class HttpHelper
             // Each response cookie is added as "name=value; ", so a reply setting sid=7 adds
             // "sid=7; " to the shared string. The whole shared string, not just this reply's
             // cookies, is then handed back through ralriTecCookie.
-            foreach (Cookie cookieStr in HttpWResp.Cookies)
+            foreach (Cookie responseCookie in HttpWResp.Cookies)
             {
-                RalriTecCookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
+                RalriTecCookie += responseCookie.Name + "=" + responseCookie.Value + "; ";
             }
             ralriTecCookie = RalriTecCookie;
 
@@ -401,9 +401,9 @@ internal class HttpHelper
             // The loop rebuilds name=value pairs, but the next step overwrites the variable with
             // the getqqsession header value.
             ralriTecCookie = "";
-            foreach (Cookie cookieStr in HttpWResp.Cookies)
+            foreach (Cookie responseCookie in HttpWResp.Cookies)
             {
-                ralriTecCookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
+                ralriTecCookie += responseCookie.Name + "=" + responseCookie.Value + "; ";
             }
             ralriTecCookie = HttpWResp.Headers["getqqsession"];
             return resData;
@@ -469,9 +469,9 @@ internal class HttpHelper
             HttpWResp.Close();
 
 
-            foreach (Cookie cookieStr in HttpWResp.Cookies)
+            foreach (Cookie responseCookie in HttpWResp.Cookies)
             {
-                RalriTecCookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
+                RalriTecCookie += responseCookie.Name + "=" + responseCookie.Value + "; ";
             }
 
             // Only with auto-redirect off: the Location target is fetched with GET, not posted
@@ -644,9 +644,9 @@ internal class HttpHelper
             // reply's Set-Cookie header is read into a fresh container instead.
             CookieContainer replyCookies = new CookieContainer();
             replyCookies.SetCookies(response.ResponseUri, response.Headers["Set-Cookie"] ?? "");
-            foreach (Cookie cookieStr in replyCookies.GetCookies(response.ResponseUri))
+            foreach (Cookie responseCookie in replyCookies.GetCookies(response.ResponseUri))
             {
-                cookie += cookieStr.Name + "=" + cookieStr.Value + "; ";
+                cookie += responseCookie.Name + "=" + responseCookie.Value + "; ";
             }
 
             reader.Close();
